@@ -20,27 +20,29 @@ namespace MelraNex
             // exit with code 0.
             if(int.TryParse(angle,out i) && i%90 == 0){
 
-                var img = System.Drawing.Image.FromFile(pathSrc);
-                // C# remainder keeps the sign, so 450 maps to 90 and -90 stays -90.
-                switch (i%360)
+                using (var img = System.Drawing.Image.FromFile(pathSrc))
                 {
-                    case 90:
-                        img.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
-                        break;
-                    case 180:
-                        img.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
-                        img.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
-                        break;
-                    case 270:
-                        img.RotateFlip(System.Drawing.RotateFlipType.Rotate270FlipNone);
-                        break;
-                    // Reached by 0 and by negative multiples such as -90 or -180.
-                    default:
-                        img.RotateFlip(System.Drawing.RotateFlipType.Rotate270FlipNone);
-                        break;
-                }
+                    // C# remainder keeps the sign, so 450 maps to 90 and -90 stays -90.
+                    switch (i%360)
+                    {
+                        case 90:
+                            img.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
+                            break;
+                        case 180:
+                            img.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
+                            img.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
+                            break;
+                        case 270:
+                            img.RotateFlip(System.Drawing.RotateFlipType.Rotate270FlipNone);
+                            break;
+                        // Reached by 0 and by negative multiples such as -90 or -180.
+                        default:
+                            img.RotateFlip(System.Drawing.RotateFlipType.Rotate270FlipNone);
+                            break;
+                    }
 
-                img.Save(pathDst, System.Drawing.Imaging.ImageFormat.Bmp);
+                    img.Save(pathDst, System.Drawing.Imaging.ImageFormat.Bmp);
+                }
             }
         }
 
