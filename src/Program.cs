@@ -14,16 +14,16 @@ namespace MelraNex
     {
         private static void SaveRotatedImage(string pathSrc, string pathDst, string angle)
         {
-            var i = 0;
+            var degrees = 0;
 
             // Non-numeric angles and angles that are not a multiple of 90 skip the work and still
             // exit with code 0.
-            if(int.TryParse(angle,out i) && i%90 == 0){
+            if(int.TryParse(angle,out degrees) && degrees%90 == 0){
 
                 using (var img = System.Drawing.Image.FromFile(pathSrc))
                 {
                     // C# remainder keeps the sign, so 450 maps to 90 and -90 stays -90.
-                    switch (i%360)
+                    switch (degrees%360)
                     {
                         case 90:
                             img.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
